@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -197,6 +198,9 @@ namespace IntegritiCS.Tests
 				Running.Until(() => lApp.Rows().Length == 1);
 				lApp.Focus(0);
 				lApp.Load("btnOpen");
+				var lWarn = (MulticastDelegate)typeof(ProcessManager).GetField("WarningRaised", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ProcessManager.Instance);
+				lWarn.DynamicInvoke(ProcessManager.Instance, new EventArgs<string>("Closing in 15 minutes"));
+				Assert.Equal("Closing in 15 minutes", Running.Answer("Designer Will Close Soon"));
 				Running.Backup("west.bak", (1, "West", 26));
 				lApp.CloseDesigner();
 

@@ -80,9 +80,13 @@ namespace DevExpress.XtraEditors
 			return MessageBox.Show(text, caption, buttons, icon);
 		}
 
+		/// <summary>
+		/// A window of another process cannot own a box here, so the box then stands alone.
+		/// </summary>
 		public static DialogResult Show(IWin32Window owner, string text, string caption)
 		{
-			return MessageBox.Show(owner, text, caption);
+			var lOwner = Control.FromHandle(owner.Handle);
+			return lOwner == null ? MessageBox.Show(text, caption) : MessageBox.Show(lOwner, text, caption);
 		}
 	}
 
