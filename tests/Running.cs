@@ -39,6 +39,8 @@ namespace IntegritiCS.Tests
 
 		static Running()
 		{
+			// Mono keeps HKEY_LOCAL_MACHINE where this names, so the machine's own settings stay untouched.
+			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Root + ".registry");
 			Directory.SetCurrentDirectory(Path.GetDirectoryName(typeof(MainForm).Assembly.Location));
 		}
 
@@ -70,7 +72,6 @@ namespace IntegritiCS.Tests
 			Directory.CreateDirectory(Systems);
 			RegistryHelper.SetValue(Registry.LocalMachine, AppConstants.DbRegistryEntryName, "DatabaseConnectionString", "Data Source=" + Server + ";Initial Catalog=Integriti");
 			RegistryHelper.SetValue(Registry.LocalMachine, AppConstants.RegistryEntryName, "SystemFileLocation", Systems);
-			Registry.CurrentUser.DeleteSubKeyTree(AppConstants.RegistryEntryName, false);
 		}
 
 		public static void Until(Func<bool> condition, int seconds = 30)
