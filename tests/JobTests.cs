@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -34,6 +35,14 @@ namespace IntegritiCS.Tests
 				Assert.Equal(new[] { "System", "Currently Loaded System", "Help" }, lApp.Get<RibbonControl>("ribbonControl").Pages[0].Groups.Select(g => g.Text));
 				Assert.NotNull(lApp.Form.Icon);
 				Assert.Equal(Running.Systems, lApp.Ui(() => lApp.Get<TextEdit>("txtFileLocation").Text));
+
+				var lNotBackup = Path.Combine(Running.Systems, "notes.txt");
+				File.WriteAllText(lNotBackup, "");
+				using (var lSecond = Process.Start(new ProcessStartInfo("mono", "IntegritiCS.exe \"" + lNotBackup + "\"") { UseShellExecute = false }))
+				{
+					Assert.False(lSecond.WaitForExit(8000));
+					lSecond.Kill();
+				}
 			}
 		}
 

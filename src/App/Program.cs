@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Remoting;
 using System.Windows.Forms;
 
 namespace App
@@ -22,9 +21,10 @@ namespace App
 				SingleInstance.TryClaimFirstInstance("IntegritiCS", (sender, e) =>
 					lMainForm.BeginInvoke(new MethodInvoker(() => lMainForm.OpenFileFromArguments(e.CommandLineArgs))));
 			}
-			catch (RemotingException)
+			catch (Exception)
 			{
-				// Secure IPC channels exist only on Windows; elsewhere this instance runs on its own.
+				// Secure IPC channels exist only on Windows (Mono throws RemotingException, and a later
+				// instance finds the first one's channel taken); elsewhere each instance runs on its own.
 			}
 
 			lMainForm = new MainForm();
