@@ -94,7 +94,7 @@ namespace IntegritiCS.Tests
 				Assert.False(ProcessManager.Instance.AppServerProcess.HasExited);
 				Assert.False(ProcessManager.Instance.ControllerServerProcess.HasExited);
 				Assert.Equal("\"" + lFile + "\"", ProcessManager.Instance.SysDesignerProcess.StartInfo.Arguments);
-				Running.Until(() => lApp.Ui(() => lApp.Form.WindowState) == FormWindowState.Minimized);
+				Assert.Equal(FormWindowState.Minimized, lApp.Ui(() => lApp.Form.WindowState));
 			}
 		}
 
@@ -243,7 +243,7 @@ namespace IntegritiCS.Tests
 			Running.ServerReady();
 			using (var lApp = new Running("IntegritiCS.exe", lFile))
 			{
-				Running.Until(() => ProcessManager.Instance.IsDesignerRunning());
+				lApp.Loaded();
 				Assert.Equal("Passed", Running.ReadDatabase().Tables["InstallerSystemDetails"].Rows[0]["SystemName"]);
 			}
 		}

@@ -87,7 +87,7 @@ namespace IntegritiCS.Tests
 
 				Running.ServerReady();
 				lApp.Ui(() => lOpen.Invoke(lApp.Form, new object[] { new[] { "IntegritiCS.exe", lFile } }));
-				Running.Until(() => ProcessManager.Instance.IsDesignerRunning());
+				lApp.Loaded();
 				Assert.Equal("Later", Running.ReadDatabase().Tables["InstallerSystemDetails"].Rows[0]["SystemName"]);
 			}
 		}

@@ -57,8 +57,9 @@ namespace IntegritiCS.Tests
 		{
 			mThread = new Thread(main) { IsBackground = true };
 			mThread.SetApartmentState(ApartmentState.STA);
+			var lEarlier = Application.OpenForms.OfType<MainForm>().ToArray();
 			mThread.Start();
-			Until(() => (Form = Application.OpenForms.OfType<MainForm>().FirstOrDefault()) != null && Get<bool>("mShown"));
+			Until(() => (Form = Application.OpenForms.OfType<MainForm>().Except(lEarlier).FirstOrDefault()) != null && Get<bool>("mShown"));
 			Until(() => Caption("staticCurrentSystem") != "Analysing current system...");
 		}
 
@@ -129,7 +130,15 @@ namespace IntegritiCS.Tests
 		{
 			ServerReady();
 			Click(item);
-			Until(() => ProcessManager.Instance.IsDesignerRunning());
+			Loaded();
+		}
+
+		/// <summary>
+		/// Waits for the end of a load: the designer runs and the window is minimized.
+		/// </summary>
+		public void Loaded()
+		{
+			Until(() => ProcessManager.Instance.IsDesignerRunning() && Ui(() => Form.WindowState) == FormWindowState.Minimized);
 		}
 
 		/// <summary>
@@ -169,10 +178,17 @@ namespace IntegritiCS.Tests
 
 		public void Dispose()
 		{
-			if (ProcessManager.Instance.IsDesignerRunning())
-				CloseDesigner();
-			Form.BeginInvoke(new MethodInvoker(Form.Close));
-			mThread.Join(10000);
+			try
+			{
+				if (ProcessManager.Instance.IsDesignerRunning())
+					CloseDesigner();
+			}
+			finally
+			{
+				Form.BeginInvoke(new MethodInvoker(Form.Close));
+				mThread.Join(10000);
+			}
+
 			foreach (var lEvent in new[] { "DesignerExited", "WarningRaised" })
 				typeof(ProcessManager).GetField(lEvent, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ProcessManager.Instance, null);
 		}
