@@ -30,7 +30,8 @@ namespace IntegritiCS.Tests
 					try
 					{
 						lCheck.Invoke(lApp.Form, new object[] { new DatabaseSchemaManager(lApp.Form.DriverConfig) });
-						return Running.ReadDatabase().Tables["SchemaInfo"].Rows[0]["Version"] + " " + Running.ReadDatabase().Tables.Contains("Definition");
+						var lChecked = Running.ReadDatabase();
+						return lChecked.Tables["SchemaInfo"].Rows[0]["Version"] + " " + lChecked.Tables.Contains("Definition");
 					}
 					catch (TargetInvocationException e)
 					{
