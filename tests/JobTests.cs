@@ -73,8 +73,19 @@ namespace IntegritiCS.Tests
 				Assert.Equal(new[] { "Head Office", "Warehouse" }, lApp.Rows());
 				Assert.Equal(new[] { 1, 3 }, lApp.Ui(() => lApp.Get<GridControl>("gridControl").Rows.Cast<DataGridViewRow>().Skip(1).Select(r => ((BackupRecord)r.Tag).Index).ToArray()));
 
-				lApp.Ui(() => lApp.Get<GridControl>("gridControl").Rows[0].Cells[0].Value = "HOUSE");
-				Assert.Equal(new[] { "Warehouse" }, lApp.Rows());
+				// Typed into the System filter cell and ended by Enter, which moves the focus into the rows.
+				var lGrid = lApp.Get<GridControl>("gridControl");
+				lApp.Ui(() =>
+				{
+					lGrid.CurrentCell = lGrid.Rows[0].Cells[0];
+					lGrid.BeginEdit(false);
+					lGrid.EditingControl.Text = "HOUSE";
+					return typeof(DataGridView).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lGrid, new object[] { Keys.Enter });
+				});
+				Running.Until(() => lApp.Rows().SequenceEqual(new[] { "Warehouse" }));
+				var lView = lApp.Get<DevExpress.XtraGrid.Views.Grid.GridView>("gridView");
+				Assert.Equal(3, lApp.Ui(() => ((BackupRecord)lView.GetRow(lView.FocusedRowHandle)).Index));
+				Assert.True(lApp.Enabled("btnOpen"));
 			}
 		}
 

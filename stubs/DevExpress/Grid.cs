@@ -168,12 +168,20 @@ namespace DevExpress.XtraGrid.Views.Grid
 				mFirstDataRow = 1;
 			}
 
-			// Each key typed in the filter row is committed, so the rows follow as the user types.
-			lGrid.CurrentCellDirtyStateChanged += (sender, e) => lGrid.CommitEdit(DataGridViewDataErrorContexts.Commit);
+			// A filter cell's value is committed when its edit ends (Enter, an arrow, Tab or a click), while
+			// the grid is moving its current cell; the rows are refreshed once it has moved, and a focus that
+			// went into the rows stays on its record when that is still shown, else on the first row.
 			lGrid.CellValueChanged += (sender, e) =>
 			{
 				if (e.RowIndex < mFirstDataRow)
-					RefreshRows();
+					lGrid.BeginInvoke(new MethodInvoker(() =>
+					{
+						var lFocused = GetRow(FocusedRowHandle);
+						var lColumn = lGrid.CurrentCell?.ColumnIndex ?? 0;
+						RefreshRows();
+						if (lFocused != null && lGrid.Rows.Count > mFirstDataRow)
+							lGrid.CurrentCell = (lGrid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => r.Tag == lFocused) ?? lGrid.Rows[mFirstDataRow]).Cells[lColumn];
+					}));
 			};
 			lGrid.CurrentCellChanged += (sender, e) =>
 			{
