@@ -251,6 +251,11 @@ namespace App
             // Redraw the grid in the UI thread
             gridControl.Invoke(new MethodInvoker(() =>
             {
+                // A scan of a folder the box no longer names is dropped, so an older, slower scan
+                // cannot replace the list of the folder now typed.
+                if (folderPath != txtFileLocation.Text)
+                    return;
+
                 bindingSource.SuspendBinding();
 
                 try

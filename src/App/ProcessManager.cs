@@ -75,6 +75,7 @@ namespace App
 			// signal release one wait.
 			var handle = new EventWaitHandle(false, EventResetMode.AutoReset, "61FC32DA-A54C-47E6-BA0A-9AB26AFE92B4");
 
+			if (AppServerProcess != null) AppServerProcess.Dispose();
 			AppServerProcess = new Process();
 			AppServerProcess.StartInfo.FileName = "IntegritiApplicationServer.exe";
 			AppServerProcess.StartInfo.UseShellExecute = false;
@@ -85,10 +86,12 @@ namespace App
 			// Waits at most 30 seconds and ignores the result, so startup continues even if no
 			// signal arrives.
 			handle.WaitOne(30000);
+			handle.Close();
 		}
 
 		public void StartControllerServer()
 		{
+			if (ControllerServerProcess != null) ControllerServerProcess.Dispose();
 			ControllerServerProcess = new Process();
 			ControllerServerProcess.StartInfo.FileName = "IntegritiControllerServer.exe";
 			ControllerServerProcess.StartInfo.UseShellExecute = false;
@@ -103,8 +106,9 @@ namespace App
 			if (SysDesignerProcess != null)
 			{
 				// Unhooks the old process so its later exit does not stop the servers started for
-				// the new one.
+				// the new one, and releases its handle.
 				SysDesignerProcess.Exited -= SysDesignerProcess_Exited;
+				SysDesignerProcess.Dispose();
 			}
 
 			SysDesignerProcess = new Process();

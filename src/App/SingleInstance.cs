@@ -41,11 +41,13 @@ namespace App
 
             if (InstanceProxy.IsFirstInstance)
             {
+                // The channel is registered before the event exists, so a later instance that opens
+                // the event also finds the channel to pass its arguments through.
+                RegisterServerChannel(uniqueName);
+
                 waitHandle = new EventWaitHandle(false, EventResetMode.AutoReset, eventName);
                 ThreadPool.RegisterWaitForSingleObject(waitHandle, OnSecondInstanceSignaled, handler, Timeout.Infinite, false);
                 waitHandle.Close();
-
-                RegisterServerChannel(uniqueName);
             }
             else
             {
