@@ -37,7 +37,7 @@ namespace App
 
 		#endregion
 
-		#region Private Event Handlers
+		#region Nested Types
 
 		/// <summary>
 		///     Wraps a window handle (HWND).
@@ -100,7 +100,7 @@ namespace App
 			ControllerServerProcess.Start();
 		}
 
-		public void StartSysDesigner(string userName)
+		public void StartSysDesigner(string fileName)
 		{
 			// Detach from any previous process
 			if (SysDesignerProcess != null)
@@ -118,8 +118,8 @@ namespace App
 			SysDesignerProcess.EnableRaisingEvents = true;
 			SysDesignerProcess.StartInfo.UseShellExecute = false;
 			SysDesignerProcess.StartInfo.FileName = "IntegritiSystemDesigner.exe";
-			// Quoted so a user name with spaces arrives as one argument.
-			SysDesignerProcess.StartInfo.Arguments = string.Format("\"{0}\"", userName);
+			// Quoted so a path with spaces arrives as one argument.
+			SysDesignerProcess.StartInfo.Arguments = string.Format("\"{0}\"", fileName);
 			SysDesignerProcess.Start();
 
 
