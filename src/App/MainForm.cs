@@ -145,8 +145,8 @@ namespace App
             staticCurrentSystem.Caption = TS.Translate("Analysing current system...");
             // The continuation runs only when the analysis faults (neither completed nor
             // cancelled) and then clears the caption left at "Analysing current system...".
-            Task.Factory.StartNew(PopulateDateDemoDetails)
-                .ContinueWith(PopulateDateDemoDetailsDone,
+            Task.Factory.StartNew(PopulateCurrentSystemDetails)
+                .ContinueWith(PopulateCurrentSystemDetailsDone,
                               TaskContinuationOptions.NotOnRanToCompletion | TaskContinuationOptions.NotOnCanceled |
                               TaskContinuationOptions.ExecuteSynchronously);
         }
@@ -888,7 +888,7 @@ namespace App
         /// Runs on a worker under the shared lock. Load Current is enabled only when a database is
         /// found; a missing details row shows empty name and code.
         /// </summary>
-        private void PopulateDateDemoDetails()
+        private void PopulateCurrentSystemDetails()
         {
             lock (mLockObject)
             {
@@ -922,7 +922,7 @@ namespace App
         /// <summary>
         /// Used only for the faulted case, see LoadCurrentDatabaseDetails.
         /// </summary>
-        private void PopulateDateDemoDetailsDone(Task a)
+        private void PopulateCurrentSystemDetailsDone(Task a)
         {
             var lException = a.Exception;
             Invoke(new MethodInvoker(() => { staticCurrentSystem.Caption = ""; }));
