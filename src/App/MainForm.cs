@@ -116,11 +116,10 @@ namespace App
         /// </summary>
         private void GetOrCreateFileLocation()
         {
-            var lFileLocation = "";
-            lFileLocation = (string)RegistryHelper.GetValueSetDefault(Microsoft.Win32.Registry.LocalMachine,
-                                                                      AppConstants.RegistryEntryName,
-                                                                      "SystemFileLocation",
-                                                                      AppConstants.RegistryFileLocationValue);
+            var lFileLocation = (string)RegistryHelper.GetValueSetDefault(Microsoft.Win32.Registry.LocalMachine,
+                                                                          AppConstants.RegistryEntryName,
+                                                                          "SystemFileLocation",
+                                                                          AppConstants.RegistryFileLocationValue);
             if (!Directory.Exists(lFileLocation))
                 Directory.CreateDirectory(lFileLocation);
 
